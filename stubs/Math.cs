@@ -108,12 +108,12 @@ namespace UnityEngine
             get
             {
                 Vector3 forward = this * Vector3.forward;
-                float y = (this * Vector3.right).y;
+                float rightY = (this * Vector3.right).y;
                 float upY = (this * Vector3.up).y;
                 Vector3 degrees = new Vector3(
                     MathF.Asin(Mathf.Clamp(-forward.y, -1f, 1f)),
                     MathF.Atan2(forward.x, forward.z),
-                    MathF.Atan2(y, upY)) * Mathf.Rad2Deg;
+                    MathF.Atan2(rightY, upY)) * Mathf.Rad2Deg;
                 return new Vector3((degrees.x + 360f) % 360f, (degrees.y + 360f) % 360f, (degrees.z + 360f) % 360f);
             }
         }

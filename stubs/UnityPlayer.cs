@@ -48,8 +48,6 @@ namespace UnityEngine
             AudioSource.OneShots.Clear();
             GUI.Drawn.Clear();
             Input.held = Input.heldBefore = new HashSet<KeyCode>();
-            Input.axes = new Dictionary<string, float>();
-            Input.mouseScrollDelta = new Vector2();
             Time.deltaTime = 0f;
             Time.unscaledTime = 0f;
             Screen.height = 1080;
