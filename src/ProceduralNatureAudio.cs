@@ -211,11 +211,11 @@ public sealed class ProceduralNatureAudio : MonoBehaviour
         // Gives 2, 3, 4 and 2 notes for variations 0 to 3. Variation 2 has the most: its last note
         // starts at 0.07 + 3 × 0.184 = 0.622 s and ends near 0.75 s, inside its 0.96 s clip.
         int noteCount = 2 + variation % 3;
-        float firstStart = 0.16f + variation * 0.012f;
+        float noteSpacing = 0.16f + variation * 0.012f;
 
         for (int note = 0; note < noteCount; note++)
         {
-            float noteStart = 0.07f + note * firstStart;
+            float noteStart = 0.07f + note * noteSpacing;
             float noteDuration = 0.105f + (note % 2) * 0.025f;
             float startFrequency = 1550f + variation * 145f + note * 105f;
             float endFrequency = startFrequency + 640f - note * 70f;
