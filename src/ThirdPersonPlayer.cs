@@ -229,13 +229,13 @@ public sealed class ThirdPersonPlayer : MonoBehaviour
         ownsProceduralVisual = true;
 
         Material skin = CreateMaterial("Skin", new Color32(224, 174, 126, 255));
-        Material shirt = CreateMaterial("Jacket", new Color32(54, 114, 122, 255));
-        Material pants = CreateMaterial("Trousers", new Color32(49, 61, 78, 255));
-        Material boots = CreateMaterial("Shoes", new Color32(47, 36, 29, 255));
+        Material jacket = CreateMaterial("Jacket", new Color32(54, 114, 122, 255));
+        Material trousers = CreateMaterial("Trousers", new Color32(49, 61, 78, 255));
+        Material shoes = CreateMaterial("Shoes", new Color32(47, 36, 29, 255));
         Material hair = CreateMaterial("Hair", new Color32(71, 49, 32, 255));
 
-        CreatePart("Hips", visualRoot, new Vector3(0, 0.91f, 0), new Vector3(0.48f, 0.24f, 0.30f), pants);
-        CreatePart("Torso", visualRoot, new Vector3(0, 1.34f, 0), new Vector3(0.62f, 0.66f, 0.34f), shirt);
+        CreatePart("Hips", visualRoot, new Vector3(0, 0.91f, 0), new Vector3(0.48f, 0.24f, 0.30f), trousers);
+        CreatePart("Torso", visualRoot, new Vector3(0, 1.34f, 0), new Vector3(0.62f, 0.66f, 0.34f), jacket);
         CreatePart("Neck", visualRoot, new Vector3(0, 1.73f, 0), new Vector3(0.18f, 0.16f, 0.17f), skin);
         CreatePart("Head", visualRoot, new Vector3(0, 1.96f, 0), new Vector3(0.38f, 0.42f, 0.36f), skin);
         CreatePart("Hair", visualRoot, new Vector3(0, 2.16f, -0.015f), new Vector3(0.41f, 0.12f, 0.39f), hair);
@@ -243,17 +243,17 @@ public sealed class ThirdPersonPlayer : MonoBehaviour
 
         leftArmPivot = CreatePivot("LeftArmPivot", visualRoot, new Vector3(-0.41f, 1.63f, 0));
         rightArmPivot = CreatePivot("RightArmPivot", visualRoot, new Vector3(0.41f, 1.63f, 0));
-        CreatePart("LeftArm", leftArmPivot, new Vector3(0, -0.29f, 0), new Vector3(0.18f, 0.58f, 0.20f), shirt);
-        CreatePart("RightArm", rightArmPivot, new Vector3(0, -0.29f, 0), new Vector3(0.18f, 0.58f, 0.20f), shirt);
+        CreatePart("LeftArm", leftArmPivot, new Vector3(0, -0.29f, 0), new Vector3(0.18f, 0.58f, 0.20f), jacket);
+        CreatePart("RightArm", rightArmPivot, new Vector3(0, -0.29f, 0), new Vector3(0.18f, 0.58f, 0.20f), jacket);
         CreatePart("LeftHand", leftArmPivot, new Vector3(0, -0.62f, 0), new Vector3(0.17f, 0.16f, 0.18f), skin);
         CreatePart("RightHand", rightArmPivot, new Vector3(0, -0.62f, 0), new Vector3(0.17f, 0.16f, 0.18f), skin);
 
         leftLegPivot = CreatePivot("LeftLegPivot", visualRoot, new Vector3(-0.16f, 0.84f, 0));
         rightLegPivot = CreatePivot("RightLegPivot", visualRoot, new Vector3(0.16f, 0.84f, 0));
-        CreatePart("LeftLeg", leftLegPivot, new Vector3(0, -0.34f, 0), new Vector3(0.25f, 0.68f, 0.27f), pants);
-        CreatePart("RightLeg", rightLegPivot, new Vector3(0, -0.34f, 0), new Vector3(0.25f, 0.68f, 0.27f), pants);
-        CreatePart("LeftShoe", leftLegPivot, new Vector3(0, -0.72f, 0.08f), new Vector3(0.27f, 0.14f, 0.43f), boots);
-        CreatePart("RightShoe", rightLegPivot, new Vector3(0, -0.72f, 0.08f), new Vector3(0.27f, 0.14f, 0.43f), boots);
+        CreatePart("LeftLeg", leftLegPivot, new Vector3(0, -0.34f, 0), new Vector3(0.25f, 0.68f, 0.27f), trousers);
+        CreatePart("RightLeg", rightLegPivot, new Vector3(0, -0.34f, 0), new Vector3(0.25f, 0.68f, 0.27f), trousers);
+        CreatePart("LeftShoe", leftLegPivot, new Vector3(0, -0.72f, 0.08f), new Vector3(0.27f, 0.14f, 0.43f), shoes);
+        CreatePart("RightShoe", rightLegPivot, new Vector3(0, -0.72f, 0.08f), new Vector3(0.27f, 0.14f, 0.43f), shoes);
     }
 
     private void CacheProceduralRig()
