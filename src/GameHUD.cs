@@ -231,12 +231,12 @@ public sealed class GameHUD : MonoBehaviour
         {
             for (int x = 0; x < size; x++)
             {
-                float distanceFromHorizontalEdge = Mathf.Min(x, maxCoordinate - x);
-                float distanceFromVerticalEdge = Mathf.Min(y, maxCoordinate - y);
+                float distanceFromLeftOrRightEdge = Mathf.Min(x, maxCoordinate - x);
+                float distanceFromTopOrBottomEdge = Mathf.Min(y, maxCoordinate - y);
                 // Only pixels within radius of two edges at once, the corners, get a non-zero dx
                 // and dy. Pixels along the straight sides stay fully opaque.
-                float dx = Mathf.Max(0f, radius - distanceFromHorizontalEdge);
-                float dy = Mathf.Max(0f, radius - distanceFromVerticalEdge);
+                float dx = Mathf.Max(0f, radius - distanceFromLeftOrRightEdge);
+                float dy = Mathf.Max(0f, radius - distanceFromTopOrBottomEdge);
                 float distance = Mathf.Sqrt(dx * dx + dy * dy);
                 // The 0.75 term gives about one pixel of anti-aliased falloff. With size 32 and
                 // radius 10, pixel (0,0) has distance 14.1 and coverage 0. The center has coverage
